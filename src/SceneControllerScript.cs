@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum SceneState { MainMenu, Game }
+
+// On the object tagged "GameController".
+public class SceneControllerScript : MonoBehaviour
+{
+    public SceneState currentSceneState;
+}
