@@ -240,13 +240,13 @@ public class NPCManager : MonoBehaviour
                     NPCBehaviour TargetAI = Targets_POI[j].AI;
                     if (distance < MinimumDistance && GetAttackersCount(TargetAI) <= i && TargetAI!=null)
                     {
-                        MinimumDistance = distance;
-                        // MinimumDistance is already lowered here. In later passes only targets
-                        // closer than this airplane can still be picked by a melee attacker.
+                        // A melee attacker passes over airplanes and still takes the nearest
+                        // ground target, so MinimumDistance is lowered only after this test.
                         if (Targets_POI[j].AI.Era == NPCEra.Airplane && (Attacker_NPC.GetComponent<NPCWeapon>().Weapon == NPCWeapons.MELEE))
                         {
-                            break;
+                            continue;
                         }
+                        MinimumDistance = distance;
                         TempTargetNPC = Targets_POI[j].AITransform;
 
                         Attacker_NPC.TargetAI_B = TargetAI;

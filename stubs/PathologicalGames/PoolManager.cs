@@ -23,6 +23,9 @@ namespace PathologicalGames
 
         void Awake()
         {
+            // As the package does: with no poolName, the object's name without "Pool" and "(Clone)".
+            if (string.IsNullOrEmpty(poolName))
+                poolName = name.Replace("Pool", "").Replace("(Clone)", "");
             PoolManager.Pools[poolName] = this;
         }
 

@@ -152,6 +152,12 @@ namespace UnityEngine
             return default(T);
         }
 
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject g in Frames.objects) if (g.name == name && g.activeInHierarchy && !g.destroyed) return g;
+            return null;
+        }
+
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject g in Frames.objects) if (g.tag == tag && g.activeInHierarchy && !g.destroyed) return g;
