@@ -204,6 +204,7 @@ public class BattleScene
         Place(Soldier, NPCTeams.TeamB, new Vector3(2, 0, 10));
         Place(Archer, NPCTeams.TeamB, new Vector3(0, 0, 12));
         Place(Tower, NPCTeams.TeamB, new Vector3(4, 0, 14));
+        Place(Tank, NPCTeams.TeamB, new Vector3(-4, 0, 12));
     }
 
     /// <summary>A main-menu unit: the scene gives it its target.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using API;
@@ -34,12 +35,21 @@ public static class Program
     {
         Vector3 rest = s.MainCamera.transform.position;
         bool shaking = false;
+        HashSet<UnityEngine.Object> reported = new HashSet<UnityEngine.Object>();
         for (int frame = 1; frame <= seconds * 50 && !s.Ended; frame++)
         {
             Frames.Step();
             bool shake = s.MainCamera.transform.position != rest;
             if (shake && !shaking) Console.WriteLine($"t={Time.time:0.00}s  the main camera shakes");
             shaking = shake;
+            foreach (NPCBehaviour u in s.Units)
+            {
+                string who = $"t={Time.time:0.00}s  {u.Team} {u.name}";
+                if (u.name.EndsWith("(DEAD)") && reported.Add(u))
+                    Console.WriteLine(who + (u.RagDoll != null ? " dies: a ragdoll takes its place" : " dies: animation " + u.GetComponentInChildren<Animator>().CurrentState)
+                        + (u.Turret != null && u.Turret.transform.parent == null ? ", its turret is thrown off" : ""));
+                if (u.newPoint != null && reported.Add(u.newPoint)) Console.WriteLine(who + " retreats to " + u.newPoint.position);
+            }
             if (frame % 50 == 0) Console.WriteLine($"t={Time.time:0}s  {Units(s)}");
         }
     }
@@ -69,6 +79,7 @@ public static class Program
         s.PlaceTeamB();
         Frames.Step();
         m.StartBattle();
+        Console.WriteLine("Team colours: " + string.Join(", ", s.Units.Select(u => $"{u.Team} {u.name} {u.GetComponentInChildren<SkinnedMeshRenderer>().material.name}")));
         Console.WriteLine($"Start pressed: battle started {GameManager.Instance.BattleStarted}, placement panel shown {s.BattlePanel.activeSelf}, "
             + $"grid A shown {m.GridA.activeSelf}, pause shown {m.Pause.activeSelf}");
         Console.WriteLine($"t={Time.time:0}s  {Units(s)}");

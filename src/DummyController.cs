@@ -22,7 +22,7 @@ public class DummyController : MonoBehaviour
 
     void FixedUpdate()
     {
-        if (running && !caught)
+        if (running)
         {
             transform.position += Vector3.forward * RunSpeed * Time.deltaTime;
         }
@@ -37,25 +37,12 @@ public class DummyController : MonoBehaviour
         caught = true;
         transform.SetParent(head);
         transform.localPosition = Vector3.zero;
-
-        Collider col = GetComponent<Collider>();
-        if (col != null)
-        {
-            col.enabled = false;
-        }
-        Rigidbody rb = GetComponent<Rigidbody>();
-        if (rb != null)
-        {
-            rb.isKinematic = true;
-        }
+        GetComponent<Collider>().enabled = false;
     }
 
     public void BlowUp()
     {
-        if (Explosion != null)
-        {
-            Instantiate(Explosion, transform.position, Quaternion.identity);
-        }
+        Instantiate(Explosion, transform.position, Quaternion.identity);
         Destroy(gameObject);
     }
 }

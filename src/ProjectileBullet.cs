@@ -30,11 +30,7 @@ public class ProjectileBullet : MonoBehaviour
     {
         if (other.gameObject.layer == LayerIndex)
         {
-            NPCBehaviour npc = other.GetComponent<NPCBehaviour>();
-            if (npc != null)
-            {
-                npc.ReceiveDamage(BulletDamage);
-            }
+            other.GetComponent<NPCBehaviour>().ReceiveDamage(BulletDamage);
             PoolManager.Pools["Projectiles"].Despawn(transform);
         }
     }

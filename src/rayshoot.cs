@@ -1,7 +1,5 @@
 using UnityEngine;
 
-#pragma warning disable CS8981 // the prefabs know the class by this lower-case name
-
 public class rayshoot : MonoBehaviour
 {
     public Vector3 AimPoint;

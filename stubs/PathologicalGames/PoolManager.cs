@@ -1,4 +1,4 @@
-// Stand-in for PathologicalGames' PoolManager: only the members the scripts call, written from the callers.
+// Stand-in for the PoolManager package: only the members the scripts call, written from the callers.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,15 +17,9 @@ namespace PathologicalGames
 
         private readonly Dictionary<GameObject, List<Transform>> despawned = new Dictionary<GameObject, List<Transform>>();
         private readonly Dictionary<Transform, GameObject> prefabOf = new Dictionary<Transform, GameObject>();
-        private readonly HashSet<Transform> isDespawned = new HashSet<Transform>();
-        // Counts the spawns of each instance, so a delayed despawn skips an instance reused meanwhile.
-        private readonly Dictionary<Transform, int> spawnCount = new Dictionary<Transform, int>();
 
         void Awake()
         {
-            // As the package does: with no poolName, the object's name without "Pool" and "(Clone)".
-            if (string.IsNullOrEmpty(poolName))
-                poolName = name.Replace("Pool", "").Replace("(Clone)", "");
             PoolManager.Pools[poolName] = this;
         }
 
@@ -34,27 +28,19 @@ namespace PathologicalGames
         /// </summary>
         public Transform Spawn(GameObject prefab, Vector3 pos, Quaternion rot)
         {
-            Transform inst = null;
+            Transform inst;
             List<Transform> free;
-            if (despawned.TryGetValue(prefab, out free))
+            if (despawned.TryGetValue(prefab, out free) && free.Count > 0)
             {
-                // Skips instances destroyed while they waited.
-                while (inst == null && free.Count > 0)
-                {
-                    inst = free[free.Count - 1];
-                    free.RemoveAt(free.Count - 1);
-                }
+                inst = free[free.Count - 1];
+                free.RemoveAt(free.Count - 1);
             }
-            if (inst == null)
+            else
             {
                 inst = Instantiate(prefab).transform;
                 prefabOf[inst] = prefab;
+                despawned[prefab] = free ?? new List<Transform>();
             }
-            isDespawned.Remove(inst);
-            int n;
-            spawnCount.TryGetValue(inst, out n);
-            spawnCount[inst] = n + 1;
-
             inst.SetParent(transform);
             inst.position = pos;
             inst.rotation = rot;
@@ -63,43 +49,25 @@ namespace PathologicalGames
         }
 
         /// <summary>
-        /// Deactivates the instance and keeps it for reuse. One already despawned, or not from
-        /// this pool, is ignored.
+        /// Deactivates the instance and keeps it for reuse; one already despawned stays as it is.
         /// </summary>
         public void Despawn(Transform instance)
         {
-            GameObject prefab;
-            if (instance == null || isDespawned.Contains(instance) || !prefabOf.TryGetValue(instance, out prefab))
+            if (!instance.gameObject.activeSelf)
                 return;
-
-            isDespawned.Add(instance);
             instance.gameObject.SetActive(false);
-            // Back under the pool, so it is not destroyed along with whatever it was parented to.
-            instance.SetParent(transform);
-            List<Transform> free;
-            if (!despawned.TryGetValue(prefab, out free))
-            {
-                free = new List<Transform>();
-                despawned[prefab] = free;
-            }
-            free.Add(instance);
+            despawned[prefabOf[instance]].Add(instance);
         }
 
         public void Despawn(Transform instance, float seconds)
         {
-            int n;
-            spawnCount.TryGetValue(instance, out n);
-            StartCoroutine(DespawnAfter(instance, seconds, n));
+            StartCoroutine(DespawnAfter(instance, seconds));
         }
 
-        IEnumerator DespawnAfter(Transform instance, float seconds, int spawnNumber)
+        IEnumerator DespawnAfter(Transform instance, float seconds)
         {
             yield return new WaitForSeconds(seconds);
-            int n;
-            if (instance != null && spawnCount.TryGetValue(instance, out n) && n == spawnNumber)
-            {
-                Despawn(instance);
-            }
+            Despawn(instance);
         }
     }
 }
