@@ -207,27 +207,20 @@ public class BattleTests
         return s;
     }
 
-    [Fact]
-    public void CampaignWinShowsBattleCompletedWithItsNumbers()
+    [Theory]
+    [InlineData(NPCTeams.TeamB, new float[] { 1, 1, 0, 1, 0, 1 })]
+    [InlineData(NPCTeams.TeamA, new float[] { 1, 0, 1, 1, 1, 0 })]
+    public void CampaignEndShowsItsPanelNumbersAndRecord(NPCTeams loser, float[] numbers)
     {
-        BattleScene s = Battle(false, NPCTeams.TeamB);
-        GameObject panel = s.Manager.BattleCompleted;
-        Assert.True(panel.activeSelf && !s.Manager.BattleLoose.activeSelf);
-        Assert.Equal(new float[] { 1, 1, 0, 1, 0, 1 }, new[] { Shown(panel, 0), Shown(panel, 1), Shown(panel, 2), Shown(panel, 3), Shown(panel, 4), Shown(panel, 5) });
-        Assert.True(GameManager.Instance.TaskCompleted);
+        BattleScene s = Battle(false, loser);
+        bool won = loser == NPCTeams.TeamB;
+        GameObject panel = won ? s.Manager.BattleCompleted : s.Manager.BattleLoose;
+        Assert.True(panel.activeSelf && !(won ? s.Manager.BattleLoose : s.Manager.BattleCompleted).activeSelf);
+        Assert.Equal(numbers, new[] { Shown(panel, 0), Shown(panel, 1), Shown(panel, 2), Shown(panel, 3), Shown(panel, 4), Shown(panel, 5) });
+        Assert.Equal(won, GameManager.Instance.TaskCompleted);
+        if (!won) Assert.Equal(1, GameManager.Instance.LooseReason);
         Assert.True(s.Manager.camm.activeSelf);
-        Assert.Equal(s.Units[1].transform.position, s.Manager.camm.transform.position);
-    }
-
-    [Fact]
-    public void CampaignLossShowsBattleLooseAndRecordsReasonOne()
-    {
-        BattleScene s = Battle(false, NPCTeams.TeamA);
-        GameObject panel = s.Manager.BattleLoose;
-        Assert.True(panel.activeSelf && !s.Manager.BattleCompleted.activeSelf);
-        Assert.Equal(new float[] { 1, 0, 1, 1, 1, 0 }, new[] { Shown(panel, 0), Shown(panel, 1), Shown(panel, 2), Shown(panel, 3), Shown(panel, 4), Shown(panel, 5) });
-        Assert.False(GameManager.Instance.TaskCompleted);
-        Assert.Equal(1, GameManager.Instance.LooseReason);
+        Assert.Equal(s.Units[won ? 1 : 0].transform.position, s.Manager.camm.transform.position);
     }
 
     [Fact]
