@@ -191,7 +191,9 @@ public class BattleTests
         Vector3 aim = giant.transform.position - tower.Turret.transform.position;
         aim.y = 0;
         Assert.True(Vector3.Dot(aim.normalized, tower.Turret.transform.forward) > 0.9f);
-        Assert.True(Pooled("Ray(Clone)"));
+        LineRenderer line = PathologicalGames.PoolManager.Pools["Projectiles"].GetComponentInChildren<LineRenderer>();
+        Assert.Equal(tower.Turret.transform.position, line.GetPosition(0));
+        Assert.True(Vector3.Distance(giant.transform.position, line.GetPosition(1)) < 0.01f);
         Assert.NotEqual(NPCStates.Idle, tower.GetComponent<NPCStateManager>().State);
     }
 

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !(o == null); }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && this == null; }
         public override int GetHashCode() { return id; }
-        public override string ToString() { return name; }
 
         public static void Destroy(Object obj) { Frames.Destroy(obj, 0); }
         public static void Destroy(Object obj, float t) { Frames.Destroy(obj, t); }
