@@ -81,7 +81,7 @@ public class TrexScene
     {
         TrexScene s = Build(SceneState.Game);
         HashSet<string> seen = new HashSet<string>();
-        Action<bool, string> once = (happened, what) => { if (happened && seen.Add(what)) print($"t={Time.time:0.00}s  {what}"); };
+        void once(bool happened, string what, string detail = "") { if (happened && seen.Add(what)) print($"t={Time.time:0.00}s  {what}{detail}"); }
         Vector3 dummyStart = s.Dummy.transform.position;
         for (int frame = 1; frame <= 50 * 60 && !seen.Contains("the camera orbits the dead T-Rex"); frame++)
         {
@@ -96,9 +96,8 @@ public class TrexScene
             once(s.Anim.GetBool("Attack"), "attacks the Dummy");
             once(s.Dummy != null && s.Dummy.transform.parent != null, "the Dummy is caught in the head");
             once(s.Dummy == null, "the Dummy is blown up");
-            if (s.Crate.GetComponent<Rigidbody>().velocity.sqrMagnitude > 0.01f && !seen.Contains("the explosion pushes the crate"))
-                print($"t={Time.time:0.00}s  velocity {s.Crate.GetComponent<Rigidbody>().velocity}");
-            once(s.Crate.GetComponent<Rigidbody>().velocity.sqrMagnitude > 0.01f, "the explosion pushes the crate");
+            Vector3 crate = s.Crate.GetComponent<Rigidbody>().velocity;
+            once(crate.sqrMagnitude > 0.01f, "the explosion pushes the crate", ": velocity " + crate);
             once(s.Anim.GetBool("isSteal"), "isSteal: the camera turns");
             once(s.DangerousDummy != null && s.DangerousDummy.transform.parent != null, "the DangerousDummy is caught");
             once(s.Anim.GetBool("isDie"), "the T-Rex dies");
