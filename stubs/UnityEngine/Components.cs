@@ -115,7 +115,7 @@ namespace UnityEngine
                 {
                     string t = line.Trim();
                     if (!line.StartsWith("  ")) continue;
-                    if (line.StartsWith("  ") && !line.StartsWith("   ") && !t.StartsWith("-")) inLayers = t == "layers:";
+                    if (!line.StartsWith("   ") && !t.StartsWith("-")) inLayers = t == "layers:";
                     else if (inLayers && t.StartsWith("-")) layers.Add(t.Substring(1).Trim());
                 }
             }

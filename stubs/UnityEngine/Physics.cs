@@ -235,26 +235,25 @@ namespace UnityEngine
             }
 
             List<Collider> colliders = Colliders();
-            foreach (Rigidbody rb in bodies)
+            Rigidbody[] owner = colliders.ConvertAll(c => c.attachedRigidbody).ToArray();
+            for (int i = 0; i < colliders.Count; i++)
             {
-                if (rb.isKinematic) continue;
-                foreach (Collider mine in colliders)
+                Rigidbody rb = owner[i];
+                if (colliders[i].isTrigger || rb == null || rb.isKinematic) continue;
+                for (int j = 0; j < colliders.Count; j++)
                 {
-                    if (mine.isTrigger || mine.attachedRigidbody != rb) continue;
-                    foreach (Collider other in colliders)
-                    {
-                        if (other.isTrigger || other.attachedRigidbody != null) continue;
-                        Vector3 o = Overlap(mine.bounds, other.bounds);
-                        if (o.x <= 1e-5f || o.y <= 1e-5f || o.z <= 1e-5f) continue;
-                        Vector3 away = mine.bounds.center - other.bounds.center;
-                        Vector3 push = o.x <= o.y && o.x <= o.z ? new Vector3(away.x < 0 ? -o.x : o.x, 0, 0)
-                            : o.y <= o.z ? new Vector3(0, away.y < 0 ? -o.y : o.y, 0)
-                            : new Vector3(0, 0, away.z < 0 ? -o.z : o.z);
-                        rb.transform.position += push;
-                        if (push.x != 0) rb.velocity.x = 0;
-                        if (push.y != 0) rb.velocity.y = 0;
-                        if (push.z != 0) rb.velocity.z = 0;
-                    }
+                    if (colliders[j].isTrigger || owner[j] != null) continue;
+                    Bounds mine = colliders[i].bounds, other = colliders[j].bounds;
+                    Vector3 o = Overlap(mine, other);
+                    if (o.x <= 1e-5f || o.y <= 1e-5f || o.z <= 1e-5f) continue;
+                    Vector3 away = mine.center - other.center;
+                    Vector3 push = o.x <= o.y && o.x <= o.z ? new Vector3(away.x < 0 ? -o.x : o.x, 0, 0)
+                        : o.y <= o.z ? new Vector3(0, away.y < 0 ? -o.y : o.y, 0)
+                        : new Vector3(0, 0, away.z < 0 ? -o.z : o.z);
+                    rb.transform.position += push;
+                    if (push.x != 0) rb.velocity.x = 0;
+                    if (push.y != 0) rb.velocity.y = 0;
+                    if (push.z != 0) rb.velocity.z = 0;
                 }
             }
 
@@ -265,7 +264,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = owner[i], rb = owner[j];
                     if ((ra == null && rb == null) || ra == rb) continue;
                     Vector3 o = Overlap(a.bounds, b.bounds);
                     if (o.x < -1e-4f || o.y < -1e-4f || o.z < -1e-4f) continue;
