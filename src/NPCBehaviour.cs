@@ -144,7 +144,7 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
     public float IdleTime = 0.5f;
 
     /// <summary>
-    /// Multiplied by Time.deltaTime as a Lerp factor, which Mathf.Lerp clamps to 1. For example,
+    /// Multiplied by Time.deltaTime as a Lerp factor, which Mathf.LerpAngle clamps to 1. For example,
     /// 0.02 * 200 = 4, so the turn completes in a single call.
     /// </summary>
     public float lookAtSpeed = 200f;
@@ -694,7 +694,7 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
         {
             Vector3 offset;
 
-            offset = new Vector3(Self.localPosition.x, Self.localPosition.y, Self.localPosition.z + RetreatPointOffset);
+            offset = new Vector3(0, 0, RetreatPointOffset);
 
             // Placed relative to Self and then unparented, so the point stays fixed in the world
             // instead of moving with the unit.
@@ -962,7 +962,7 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
     {
         if (TargetAI_T != null || TargetAI_B != null)
         {
-            directionToTarget = TargetAI_T.position - Self.position;
+            directionToTarget = (TargetAI_T != null ? TargetAI_T : TargetAI_B.transform).position - Self.position;
 
             distanceToTarget = directionToTarget.sqrMagnitude;
 
@@ -995,7 +995,7 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
         // The unit turns only around Y. The X and Z tilt are kept as they are.
         Quaternion lookRotation = Quaternion.LookRotation(TargetAI_T.position - Self.position);
 
-        float RotationY = Mathf.Lerp(Self.rotation.eulerAngles.y, lookRotation.eulerAngles.y, Time.deltaTime * lookAtSpeed);
+        float RotationY = Mathf.LerpAngle(Self.rotation.eulerAngles.y, lookRotation.eulerAngles.y, Time.deltaTime * lookAtSpeed);
 
         Self.rotation = Quaternion.Euler(new Vector3(Self.rotation.eulerAngles.x, RotationY, Self.rotation.eulerAngles.z));
 
@@ -1017,7 +1017,7 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
     {
         Quaternion lookRotation = Quaternion.LookRotation(target.position - Self.position);
 
-        float RotationY = Mathf.Lerp(Self.rotation.eulerAngles.y, lookRotation.eulerAngles.y, Time.deltaTime * LookSpeed);
+        float RotationY = Mathf.LerpAngle(Self.rotation.eulerAngles.y, lookRotation.eulerAngles.y, Time.deltaTime * LookSpeed);
 
         Self.rotation = Quaternion.Euler(new Vector3(Self.rotation.eulerAngles.x, RotationY, Self.rotation.eulerAngles.z));
 

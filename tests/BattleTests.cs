@@ -162,10 +162,15 @@ public class BattleTests
         NPCBehaviour b = s.Place(s.Tower, NPCTeams.TeamB, new Vector3(0, 0, 8));
         Start(s);
         NPCStateManager state = plane.GetComponent<NPCStateManager>();
+        Assert.True(Frames.RunUntil(() => plane.NPC_Mover.RotateSpeed < 100, 1));
+        plane.transform.rotation = Quaternion.Euler(0, 340, 0);
+        Frames.Step();
+        Assert.InRange(plane.transform.rotation.eulerAngles.y, 340, 360); // the short way round, past 360 to 0
         Assert.True(Frames.RunUntil(() => state.State == NPCStates.Retreat, 30));
         Frames.Run(0.1f);
         Assert.NotNull(plane.newPoint);
         Transform point = plane.newPoint;
+        Assert.Equal(6, point.position.y, 3); // ahead of the plane, at its own height
         Assert.True(Frames.RunUntil(() => state.State == NPCStates.Search, plane.retreatCoolDown + 0.5f));
         Frames.Step();
         Assert.True(point == null && plane.newPoint == null);
@@ -243,8 +248,10 @@ public class BattleTests
         BattleScene s = BattleScene.Build(false);
         NPCBehaviour a = s.Place(s.Soldier, NPCTeams.TeamA, new Vector3(0, 0, -1));
         NPCBehaviour b = s.Place(s.Giant, NPCTeams.TeamB, new Vector3(0, 0, 1));
-        s.Place(s.Soldier, NPCTeams.TeamB, new Vector3(0, 0, -2));
+        NPCBehaviour c = s.Place(s.Soldier, NPCTeams.TeamB, new Vector3(0, 0, -2));
         BattleScene.Target(a, b);
+        c.MainMenuCheck = true;
+        c.TargetAI_B = a; // a target with no transform: Attack sends it to Chase, which must measure to a
         Frames.Step();
         s.Manager.StartBattleForMainMenu();
         Frames.Run(0.15f);
