@@ -590,12 +590,8 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
 
                             if (AttackTime / AttackDelay > 0.85f && Era != NPCEra.Giant)
                             {
-                                int aniattack;
-
                                 // The upper bound is excluded, so this is always 1.
-                                aniattack = UnityEngine.Random.Range(1, 2);
-
-                                switch (aniattack)
+                                switch (UnityEngine.Random.Range(1, 2))
                                 {
                                     case 1:
                                         NPC_Anim.UpdateAnimator(NPC_Anim.AttackState);
@@ -692,14 +688,10 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
         cooldown += 0.1f;
         if (newPoint == null)
         {
-            Vector3 offset;
-
-            offset = new Vector3(0, 0, RetreatPointOffset);
-
             // Placed relative to Self and then unparented, so the point stays fixed in the world
             // instead of moving with the unit.
             newPoint = Instantiate(NPCManager.Instance.offsetPoint, Self).transform;
-            newPoint.localPosition = offset;
+            newPoint.localPosition = new Vector3(0, 0, RetreatPointOffset);
             newPoint.parent = null;
         
             NPC_Anim.UpdateAnimator(NPC_Anim.ChaseState);

@@ -235,8 +235,7 @@ public class NPCManager : MonoBehaviour
             {
                 if (Targets_POI[j].AITransform != null)
                 {
-                    Vector3 Temp = Targets_POI[j].AITransform.position - CurrentPos;
-                    float distance = Temp.sqrMagnitude;
+                    float distance = (Targets_POI[j].AITransform.position - CurrentPos).sqrMagnitude;
                     NPCBehaviour TargetAI = Targets_POI[j].AI;
                     if (distance < MinimumDistance && GetAttackersCount(TargetAI) <= i && TargetAI!=null)
                     {

@@ -16,8 +16,6 @@ public class NPCMaterial : MonoBehaviour
     {
         NPC_Main = GetComponentInParent<NPCBehaviour>();
 
-        SkinnedMeshRenderer slave_rend = GetComponent<SkinnedMeshRenderer>();
-
-        slave_rend.material = NPCManager.Instance.ChangeTeamColor(NPC_Main.Team, NPC_Main.NPCType);
+        GetComponent<SkinnedMeshRenderer>().material = NPCManager.Instance.ChangeTeamColor(NPC_Main.Team, NPC_Main.NPCType);
     }
 }
