@@ -55,12 +55,12 @@ public class TrexScene
         s.CheckPoint("CheckPoint_Run", 6);
         s.Construction = Box("Construction", "Construction", new Vector3(0, 0, 30), new Vector3(4, 1, 1), false);
         s.Wall = Box("Wall", "Wall", new Vector3(-1, 0, 65), new Vector3(2.4f, 3, 1), false);
-        s.Dummy = Dummy_("Dummy", new Vector3(1.1f, 0, 100), explosion);
+        s.Dummy = MakeDummy("Dummy", new Vector3(1.1f, 0, 100), explosion);
         s.Crate = Box("Crate", "Untagged", new Vector3(2.5f, 0, 120), Vector3.one, false);
         s.Crate.AddComponent<Rigidbody>().drag = 2;
         s.CheckPoint("CheckPoint_Walk", 135);
         s.CheckPoint("CheckPoint_Steal", 150);
-        s.DangerousDummy = Dummy_("DangerousDummy", new Vector3(0, 0, 158), explosion);
+        s.DangerousDummy = MakeDummy("DangerousDummy", new Vector3(0, 0, 158), explosion);
         return s;
     }
 
@@ -69,7 +69,7 @@ public class TrexScene
         CheckPoints.Add(Box(name, "checkPoint", new Vector3(0, 0, z), new Vector3(60, 4, 1), true));
     }
 
-    static DummyController Dummy_(string tag, Vector3 position, GameObject explosion)
+    static DummyController MakeDummy(string tag, Vector3 position, GameObject explosion)
     {
         DummyController dummy = Box("Dummy", tag, position, new Vector3(1, 2, 1), true).AddComponent<DummyController>();
         dummy.Explosion = explosion;

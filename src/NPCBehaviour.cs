@@ -772,11 +772,11 @@ public class NPCBehaviour : MonoBehaviour { //main class for NPC
 
             List<SkinnedMeshRenderer> skineds = new List<SkinnedMeshRenderer>();
 
-            List<MeshRenderer> mess_render = new List<MeshRenderer>();
+            List<MeshRenderer> mesh_render = new List<MeshRenderer>();
 
             ragdoll.GetComponentsInChildren(skineds);
 
-            ragdoll.GetComponentsInChildren(mess_render);
+            ragdoll.GetComponentsInChildren(mesh_render);
         }
         else
         {

@@ -362,11 +362,11 @@ public class NPCManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// trans is where the action camera goes. In sandbox, either side reaching zero counts as a win
+    /// The action cam goes to DeadNPC. In sandbox, either side reaching zero counts as a win
     /// worth 10 gems and is saved. For example, A total 5 with 2 left and B total 4 with 0 left
     /// shows A killed 4, A dead 3, B killed 3 and B dead 4.
     /// </summary>
-    public void EndBattle(NPCBehaviour trans)
+    public void EndBattle(NPCBehaviour DeadNPC)
     {
         if (GameManager.Instance.Sandbox)
         {
@@ -377,7 +377,7 @@ public class NPCManager : MonoBehaviour
                 GameManager.Instance.Prefab_to_Instantiate = null;
                 GameManager.Instance.TaskComplete();
                 SaveData.Instance.Gems += 10;
-                ActivateActionCam(trans.transform);
+                ActivateActionCam(DeadNPC.transform);
                 StartCoroutine(FadeActive(BattleCompleted, 1));
                 CompleteGameTotalTeamA.text = TeamATotal.ToString();
                 CompleteGameKilledTeamA.text = (TeamBTotal - TeamBCount).ToString();
@@ -399,8 +399,8 @@ public class NPCManager : MonoBehaviour
             {
                 GameManager.Instance.Prefab_to_Instantiate = null;
                 GameManager.Instance.TaskComplete();
-                if (trans.Team == NPCTeams.TeamB)
-                    ActivateActionCam(trans.transform);
+                if (DeadNPC.Team == NPCTeams.TeamB)
+                    ActivateActionCam(DeadNPC.transform);
                 StartCoroutine(FadeActive(BattleCompleted, 1));
                 CompleteGameTotalTeamA.text = TeamATotal.ToString();
                 CompleteGameKilledTeamA.text = (TeamBTotal - TeamBCount).ToString();
@@ -416,8 +416,8 @@ public class NPCManager : MonoBehaviour
             {
                 GameManager.Instance.Prefab_to_Instantiate = null;
                 GameManager.Instance.GameLoose(1);
-                if (trans.Team == NPCTeams.TeamA)
-                    ActivateActionCam(trans.transform);
+                if (DeadNPC.Team == NPCTeams.TeamA)
+                    ActivateActionCam(DeadNPC.transform);
                 StartCoroutine(FadeActive(BattleLoose, 1));
                 FailGameTotalTeamA.text = TeamATotal.ToString();
                 FailGameKilledTeamA.text = (TeamBTotal - TeamBCount).ToString();

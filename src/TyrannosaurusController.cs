@@ -255,8 +255,8 @@ public class TyrannosaurusController : MonoBehaviour
         {
             // The first object named "head" in this hierarchy, itself included, goes to the caught
             // dummy.
-            Transform dummy = Search(this.transform, "head");
-            other.gameObject.GetComponent<DummyController>().IsCaught(dummy);
+            Transform head = Search(this.transform, "head");
+            other.gameObject.GetComponent<DummyController>().IsCaught(head);
             StartCoroutine(BlowUpDummy());
         }
         if (other.gameObject.CompareTag("DangerousDummy"))
@@ -265,8 +265,8 @@ public class TyrannosaurusController : MonoBehaviour
 
             m_Animator.SetFloat(VertFloat, 0);
 
-            Transform dummy = Search(this.transform, "head");
-            other.gameObject.GetComponent<DummyController>().IsCaught(dummy);
+            Transform head = Search(this.transform, "head");
+            other.gameObject.GetComponent<DummyController>().IsCaught(head);
 
             m_Animator.SetBool("isSteal", false);
             StartCoroutine(BlowUpDummy());
