@@ -93,7 +93,7 @@ public class TyrannosaurusController : MonoBehaviour
                 {
                     // m_CameraSpeedRotation stays 0 until BlowUpDummy sets it, so the orbit starts
                     // only after that delay.
-                    Camera.main.transform.RotateAround(transform.position + Vector3.forward * 2f, new Vector3(0f, 1f, 0f), m_CameraSpeedRotation * Time.deltaTime);
+                    Camera.main.transform.RotateAround(transform.position + Vector3.forward * 2f, Vector3.up, m_CameraSpeedRotation * Time.deltaTime);
                     break;
                 }
         }
@@ -330,7 +330,7 @@ public class TyrannosaurusController : MonoBehaviour
         // loop never runs.
         while (Camera.main.transform.rotation.eulerAngles.y < 330f)
         {
-            Camera.main.transform.RotateAround(transform.position + Vector3.forward * 2f, new Vector3(0f, 1f, 0f), Time.deltaTime * 6f);
+            Camera.main.transform.RotateAround(transform.position + Vector3.forward * 2f, Vector3.up, Time.deltaTime * 6f);
             yield return 0;
         }
     }
