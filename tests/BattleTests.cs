@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The battle jobs, through the start's own scene.
+// The battle game, through the start's own scene.
 public class BattleTests
 {
     static void Start(BattleScene s)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The T-Rex run jobs, through the start's own scene, and the spline data.
+// The T-Rex run, through the start's own scene, and the spline data.
 public class TrexTests
 {
     [Fact]
